@@ -38,7 +38,7 @@ public class DragHandeler : MonoBehaviour, IBeginDragHandler, IEventSystemHandle
 	private void ChangeAlpha(float alpha)
 	{
 		Image loImage = GetComponent<Image>();
-		Color loColor = loImage.color;
+		UnityEngine.Color loColor = loImage.color;
 		loColor.a = alpha;
 		loImage.color = loColor;
 	}

@@ -55,14 +55,11 @@ public class PlayerAI : MonoBehaviour {
 		
 		if (gender == Gender.male) {
 			myImage.sprite = loader.manSprites.RandomSprite ();
-			// Random.Range with ints excludes the upper bound, so with Count() - 1 the last name
-			// in the list is never chosen. With a single name the range is (0, 0), which returns
-			// 0.
-			myName.text = loader.manNames[UnityEngine.Random.Range(0, loader.manNames.Count() - 1)];
+			myName.text = loader.manNames[UnityEngine.Random.Range(0, loader.manNames.Count())];
 		}
 		else{
 			myImage.sprite = loader.womanSprites.RandomSprite ();
-			myName.text = loader.womanNames[UnityEngine.Random.Range(0, loader.womanNames.Count() - 1)];
+			myName.text = loader.womanNames[UnityEngine.Random.Range(0, loader.womanNames.Count())];
 		}
 		
 		// The money text is a multiple of one hundred from $1000 to $3900, because the int upper

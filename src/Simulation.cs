@@ -1,5 +1,6 @@
 using Okey.Business;
 using Okey.Business.simulation;
+using Okey.Business.util;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -62,7 +62,7 @@ namespace Okey.Business
 				sb.Append (serie.ListTileToString()).Append(", ");
 			}
 			if (pairs.Count > 1) {
-				sb.Append(pairs.ToString());
+				sb.Append(string.Join(", ", pairs));
 			}
 			sb.Append (" Boştakiler-> ").Append(freeTiles.ListTileToString());
 			return sb.ToString ();

@@ -1,0 +1,10 @@
+namespace Okey.Business
+{
+	/// <summary>
+	/// The four tile colours.
+	/// </summary>
+	public enum Color
+	{
+		BLACK, RED, BLUE, ORANGE
+	}
+}
