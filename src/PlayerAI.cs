@@ -302,7 +302,7 @@ public class PlayerAI : MonoBehaviour {
 					Tile freeTile = freeTiles[0];
 					// The first free tile is skipped when it equals the joker, so the joker is not
 					// thrown away while another tile is available.
-					if(freeTile == joker && freeTiles.Count > 1) {
+					if(freeTile.Equals(joker) && freeTiles.Count > 1) {
 						freeTile = freeTiles[1];
 					}
 					
@@ -313,7 +313,7 @@ public class PlayerAI : MonoBehaviour {
 				// With no free tiles, a tile is broken out of the first series, again avoiding the
 				// joker when the series has another tile.
 				Tile tile = hand.GetSeries().ToArray()[0][0];
-				if(tile == joker && hand.GetSeries().ToArray()[0].Count() > 1) {
+				if(tile.Equals(joker) && hand.GetSeries().ToArray()[0].Count() > 1) {
 					tile = hand.GetSeries().ToArray()[0][1];
 				}
 				tileDiscarded = tile;
