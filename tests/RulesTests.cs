@@ -113,6 +113,14 @@ public class RulesTests
     }
 
     [Fact]
+    public void EveryGroupingHoldsEachTileOnce()
+    {
+        List<Tile> tiles = Tiles("*M4 K1 K11 K13 K13 K3 K7 S4 S5 T1 T12 T13 T4 T7 T8");
+        Hand hand = bot.Play(T("*M4"), tiles, true);
+        Assert.Equal(Names(tiles.OrderBy(x => x.ToString())), Names(hand.GetSeries().SelectMany(x => x).Concat(hand.GetFreeTiles()).OrderBy(x => x.ToString())));
+    }
+
+    [Fact]
     public void FourPairsTurnTheBotToPairs()
     {
         Hand hand = bot.Play(joker, Tiles("K5 K5 M2 M2 T9 T9 S1 S1 K10 K11 K12"), false);

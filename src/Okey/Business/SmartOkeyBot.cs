@@ -89,9 +89,9 @@ namespace Okey.Business
 
 
 		/// <summary>
-		/// Each series is added to the shared current hand, then the recursion continues on the
-		/// remaining tiles. It ends when the remaining tiles form no series; those leftovers become
-		/// free tiles.
+		/// Each series is added to the current hand, then the recursion continues on the remaining
+		/// tiles. It ends when the remaining tiles form no series; those leftovers become free tiles.
+		/// The next series at the same level starts again from the series that led there.
 		/// </summary>
 		private void DoPlay(PlayContext context,
 			Tile joker, List<Tile> tiles, int numberOfTilesInAHand)
@@ -110,11 +110,14 @@ namespace Okey.Business
 			{
 				foreach (List<Tile> serie in series)
 				{
+					List<List<Tile>> path = context.currentHand.GetSeries().ToList();
 					context.currentHand.AddSerie(serie);
 
 					List<Tile> rest = Rest(tiles, serie);
 
 					DoPlay(context, joker, rest, numberOfTilesInAHand);
+					context.currentHand = new Hand();
+					path.ForEach(context.currentHand.AddSerie);
 				}
 			}
 		}
