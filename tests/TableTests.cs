@@ -297,7 +297,7 @@ public class TableTests
         Do("wait 10");
         Assert.Equal("$100", screen.txtWinLoseCash.text);
         Assert.True(screen.btnClose.activeSelf);
-        Assert.Equal(2, State.GetTurn() + 1);
+        Assert.Equal(1, State.GetTurn());
     }
 
     [Fact]
