@@ -22,6 +22,14 @@ public static class Scenes
     public static Table table;
     static GameObject canvas;
 
+    /// <summary>Unloads the scene before and starts a new one with its canvas, under which the objects stand.</summary>
+    static void NewScene()
+    {
+        Engine.Clear();
+        canvas = null;
+        canvas = New("Canvas");
+    }
+
     static GameObject New(string name, GameObject parent = null, string tag = "Untagged", float x = 0, float y = 0)
     {
         var go = new GameObject(name) { tag = tag };
@@ -64,11 +72,9 @@ public static class Scenes
     /// <summary>The table scene; its first frame runs Awake and Start.</summary>
     public static Table Table()
     {
-        Engine.Clear();
+        NewScene();
         Engine.loadLevel = level => Table();
         var t = table = new Table();
-        canvas = null;
-        canvas = New("Canvas");
         GameObject gameObject = New("Game", tag: "Game");
         Game game = t.game = gameObject.AddComponent<Game>();
         ResourceLoader loader = gameObject.AddComponent<ResourceLoader>();
@@ -227,9 +233,7 @@ public static class Scenes
     /// <summary>The coin rain: a CoinSlider with three spawn points above a floor that destroys the coins.</summary>
     public static CoinSlider Coins()
     {
-        Engine.Clear();
-        canvas = null;
-        canvas = New("Canvas");
+        NewScene();
         var coin = new GameObject("Coin");
         coin.AddComponent<Rigidbody2D>();
         Engine.Prefab(coin);
@@ -245,8 +249,7 @@ public static class Scenes
     /// <summary>The bot-only simulation: one frame, in which Start plays all the games.</summary>
     public static Simulation Simulation(int gameCount)
     {
-        Engine.Clear();
-        canvas = null;
+        NewScene();
         var simulation = New("Simulation").AddComponent<Simulation>();
         simulation.gameCount = gameCount;
         simulation.message = NewText("Message");
