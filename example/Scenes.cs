@@ -236,6 +236,8 @@ public static class Scenes
         NewScene();
         var coin = new GameObject("Coin");
         coin.AddComponent<Rigidbody2D>();
+        // The prefab is drawn at half size; each coin is set back to scale 1 under the slider.
+        coin.transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
         Engine.Prefab(coin);
         CoinSlider slider = New("CoinSlider").AddComponent<CoinSlider>();
         slider.coinPrefab = coin;
