@@ -74,10 +74,18 @@ public class TableTests
     [Fact]
     public void SittingDownTakesTheEntryFeeOrSaysTheCashIsShort()
     {
-        Sit(1000);
-        Assert.Equal(900, PlayerProfile.PlayerCash);
-        Assert.Equal(45, t.game.playerTime);
-        Assert.Equal("45", t.game.playerTimeText.text);
+        PlayerProfile.SetPlayerRoom(2);
+        try
+        {
+            Sit(500);
+        }
+        finally
+        {
+            PlayerProfile.SetPlayerRoom(1);
+        }
+        Assert.Equal(0, PlayerProfile.PlayerCash);
+        Assert.Equal(30, t.game.playerTime);
+        Assert.Equal("30", t.game.playerTimeText.text);
         Assert.False(t.game.messageBox.activeSelf);
 
         Sit(50);
