@@ -333,11 +333,15 @@ public class TableTests
     }
 
     [Fact]
-    public void DebugLinesGoToTheConsole()
+    public void ADiscardedOkeyShowsItsFaceAndIsLoggedToTheConsole()
     {
         Sit();
-        Do($"discard {FirstFull}");
-        Assert.Contains("Player 0 attığı taş " + State.TopDiscardedTileOfPlayer(0), t.game.txtConsole.text);
+        Tile okey = t.game.joker;
+        Lay(okey + Loose[2..]);
+        Do("discard 0");
+        Assert.Contains("Player 0 attığı taş " + okey, t.game.txtConsole.text);
+        Assert.Equal(okey, TileIn(t.player.myDiscardSlot));
+        Assert.Equal(new Tile(okey.GetValue(), okey.GetColor()).GetTileName(), t.player.myDiscardSlot.transform.GetChild(0).GetComponent<Image>().sprite.name);
     }
 
     [Fact]
