@@ -18,6 +18,26 @@ public class RulesTests
 
     public static List<Tile> Tiles(string s) => s.Split(' ').Select(T).ToList();
 
+    /// <summary>
+    /// Puts these tiles in the list from index at on, each swapped with a copy from where the deal put it (further on
+    /// in the list, the centre or an opponent's hand; the player's hand only when it is the list), so each tile stays
+    /// in play as often as a real deal has it and every hand keeps its count. False when the deal holds no such copy:
+    /// the tile is a plain copy of the okey (the deal makes both as jokers), or its copies are the face-up tile, in the
+    /// player's hand or already put.
+    /// </summary>
+    public static bool Place(GameState state, List<Tile> list, int at, List<Tile> tiles)
+    {
+        foreach (Tile tile in tiles)
+        {
+            var lists = state.GetPlayerTiles().Skip(1).Append(state.GetTiles()).Prepend(list).Distinct();
+            var from = lists.SelectMany(l => l.Select((x, i) => (l, i)).Skip(l == list ? at : 0)).FirstOrDefault(p => p.l[p.i].Equals(tile));
+            if (from.l == null) return false;
+            (from.l[from.i], list[at]) = (list[at], from.l[from.i]);
+            at++;
+        }
+        return true;
+    }
+
     static string Names(IEnumerable<Tile> tiles) => string.Join(" ", tiles);
 
     readonly SmartOkeyBot bot = new SmartOkeyBot();
@@ -164,9 +184,9 @@ public class RulesTests
 
     static GameState Deal(int seat, string hand)
     {
-        var state = new GameState();
-        state.GetPlayerTiles()[seat].Clear();
-        state.GetPlayerTiles()[seat].AddRange(Tiles(hand));
+        GameState state;
+        do state = new GameState();
+        while (!Place(state, state.GetPlayerTiles()[seat], 0, Tiles(hand)));
         return state;
     }
 

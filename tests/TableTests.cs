@@ -12,12 +12,24 @@ public class TableTests
     GameState State => t.game.gameState;
     List<Tile> Hand => State.GetPlayerTiles()[0];
 
+    /// <summary>
+    /// Sits down at a new table, dealt again while an opponent could finish with one more tile, so that no opponent
+    /// ends the game in the turns a test waits through.
+    /// </summary>
     void Sit(int cash = 1000)
     {
-        PlayerProfile.SetPlayerCash(cash);
-        t = Scenes.Table();
-        Engine.Frame(0);
+        do
+        {
+            PlayerProfile.SetPlayerCash(cash);
+            t = Scenes.Table();
+            Engine.Frame(0);
+        }
+        while (!NoOpponentCanFinish(1));
     }
+
+    /// <summary>True when each opponent from this seat on has more than three tiles left out of its best grouping.</summary>
+    bool NoOpponentCanFinish(int seat) =>
+        State.GetPlayerTiles().Skip(seat).All(hand => new SmartOkeyBot().Play(t.game.joker, hand, false).GetFreeTiles().Count > 3);
 
     static void Do(string command) => Assert.Null(Scenes.Do(command));
 
@@ -33,13 +45,19 @@ public class TableTests
     int FirstEmpty => t.slots.FindIndex(s => s.transform.childCount == 0);
     bool[] Active => t.opponents.Select(ai => ai.GetComponent<Image>().sprite == ai.PlayerActiveImage).ToArray();
 
-    /// <summary>Deals the player these tiles, one a bar slot from slot 0 ("-" an empty slot), laid as a player would.</summary>
-    void Lay(string bar)
+    /// <summary>
+    /// Deals the player these tiles, one a bar slot from slot 0 ("-" an empty slot), laid as a player would; tiles
+    /// left over go to the centre. False, with the bar as it was, when the deal cannot hold them.
+    /// </summary>
+    bool Lay(string bar)
     {
+        string[] names = bar.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        List<Tile> tiles = names.Where(n => n != "-").Select(T).ToList();
+        if (!Place(State, Hand, 0, tiles)) return false;
+        State.GetTiles().AddRange(Hand.Skip(tiles.Count));
         Hand.Clear();
         foreach (GameObject slot in t.slots)
             foreach (Transform tile in slot.transform) UnityEngine.Object.Destroy(tile.gameObject);
-        string[] names = bar.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         for (int i = 0; i < names.Length; i++)
         {
             if (names[i] == "-") continue;
@@ -47,18 +65,18 @@ public class TableTests
             t.game.GetTileGameObject(Hand.Last(), t.slots[i].transform);
         }
         Engine.Frame(0);
+        return true;
     }
 
     const string Finished = "K1 K2 K3 - M1 M2 M3 - T1 T2 T3 T4 - - S5 S6 S7 S8 - ";
     const string Loose = "S1 S4 S7 S10 S13 K2 K5 K8 K11 M3 M6 M9 M12 T2 T9";
 
-    /// <summary>Seat 1 draws the centre's top tile, a K3 that makes its run, and leaves the player's discard.</summary>
-    void Seat1TakesTheCentre()
-    {
-        State.GetPlayerTiles()[1].Clear();
-        State.GetPlayerTiles()[1].AddRange(Tiles("K1 K2 K6 K10 M4 M8 M12 T3 T7 T11 S5 S9 S13 S1"));
-        State.GetTiles()[0] = T("K3");
-    }
+    /// <summary>
+    /// Seat 1 draws the centre's top tile, a K3 that makes its run, and leaves the player's discard. False when the
+    /// deal cannot hold these tiles.
+    /// </summary>
+    bool Seat1TakesTheCentre(string hand = "K1 K2 K6 K10 M4 M8 M12 T3 T7 T11 S5 S9 S13 S1") =>
+        Place(State, State.GetPlayerTiles()[1], 0, Tiles(hand)) && Place(State, State.GetTiles(), 0, Tiles("K3"));
 
     [Fact]
     public void TheDealShowsTheFaceUpTileAndTheTilesLeft()
@@ -169,23 +187,23 @@ public class TableTests
         Sit();
         Do($"discard {FirstFull}");
         Do("wait 14");
-        Tile top = State.TopDiscardedTileOfPlayer(3);
+        Tile top = State.TopDiscardedTileOfPlayer(3), beneath = State.GetTiles()[0];
         Assert.Equal(top, TileIn(t.player.myGetSlot));
-        State.GetDiscardedTiles()[3].Add(T("K5"));
+        State.GetTiles().RemoveAt(0);
+        State.GetDiscardedTiles()[3].Add(beneath);
         int slot = FirstEmpty;
         Do($"take {slot}");
         Assert.Equal(top, Bar(slot));
         Assert.Equal(top, Hand.Last());
-        Assert.Equal(T("K5"), TileIn(t.player.myGetSlot));
-        Assert.Equal(T("K5"), State.TopDiscardedTileOfPlayer(3));
+        Assert.Equal(beneath, TileIn(t.player.myGetSlot));
+        Assert.Equal(beneath, State.TopDiscardedTileOfPlayer(3));
     }
 
     [Fact]
     public void DiscardingNeedsADrawFirstAfterTheFirstTurn()
     {
-        Sit();
-        Lay(Loose);
-        Seat1TakesTheCentre();
+        do Sit();
+        while (!Lay(Loose) || !Seat1TakesTheCentre() || !NoOpponentCanFinish(2));
         Do("discard 0");
         Assert.Equal(T("S1"), TileIn(t.player.myDiscardSlot));
         Assert.Equal(T("S1"), State.TopDiscardedTileOfPlayer(0));
@@ -243,8 +261,8 @@ public class TableTests
     [Fact]
     public void FinishingShowsTheWinScreenAndCreditsTheCash()
     {
-        Sit(1000);
-        Lay(Finished + "K9");
+        do Sit(1000);
+        while (!Lay(Finished + "K9"));
         Do("finish 19");
         var screen = t.game.winScreen.GetComponent<GameWinLoseScreen>();
         Assert.True(t.game.winScreen.activeSelf);
@@ -261,8 +279,8 @@ public class TableTests
     [Fact]
     public void FinishingWithTheJokerDoublesTheWin()
     {
-        Sit(1000);
-        Lay(Finished + t.game.joker);
+        do Sit(1000);
+        while (!Lay(Finished + t.game.joker));
         Do("finish 19");
         var screen = t.game.winScreen.GetComponent<GameWinLoseScreen>();
         Assert.Equal("4 Katı x 2", screen.txtRate.text);
@@ -274,9 +292,8 @@ public class TableTests
     [Fact]
     public void AnUnfinishedBarSendsTheFinishingTileBack()
     {
-        Sit();
-        Lay(Loose);
-        Seat1TakesTheCentre();
+        do Sit();
+        while (!Lay(Loose) || !Seat1TakesTheCentre() || !NoOpponentCanFinish(2));
         Do("finish 0");
         Assert.Equal("Hatalı Taş Dizimi", t.game.txtMessage.text);
         Assert.Equal(T("S1"), Bar(0));
@@ -291,10 +308,9 @@ public class TableTests
     [Fact]
     public void AnOpponentsWinShowsTheLoseScreen()
     {
-        Sit(1000);
-        State.GetPlayerTiles()[1].Clear();
-        State.GetPlayerTiles()[1].AddRange(Tiles("K1 K2 K3 M1 M2 M3 T1 T2 T3 T4 S5 S6 S7 S8 K9"));
-        Do($"discard {FirstFull}");
+        do Sit(1000);
+        while (!Lay(Loose) || !Seat1TakesTheCentre("K1 K2 M1 M2 M3 T1 T2 T3 T4 S5 S6 S7 S8 K9"));
+        Do("discard 0");
         Do("wait 2");
         var screen = t.game.loseScreen.GetComponent<GameWinLoseScreen>();
         Assert.True(t.game.loseScreen.activeSelf);
@@ -324,8 +340,8 @@ public class TableTests
     [Fact]
     public void DiscardingAFinishedBarAsksToFinishInstead()
     {
-        Sit();
-        Lay(Finished + "K9");
+        do Sit();
+        while (!Lay(Finished + "K9"));
         Do("discard 19");
         Assert.Equal("Oyunu bitirmek için taşı ortaya atmalısınız.", t.game.txtMessage.text);
         Assert.Equal(1, State.GetTurn());
@@ -335,9 +351,9 @@ public class TableTests
     [Fact]
     public void ADiscardedOkeyShowsItsFaceAndIsLoggedToTheConsole()
     {
-        Sit();
+        do Sit();
+        while (!Lay(t.game.joker + Loose[2..]));
         Tile okey = t.game.joker;
-        Lay(okey + Loose[2..]);
         Do("discard 0");
         Assert.Contains("Player 0 attığı taş " + okey, t.game.txtConsole.text);
         Assert.Equal(okey, TileIn(t.player.myDiscardSlot));
@@ -369,13 +385,13 @@ public class TableTests
     public void TheWinCheckGroupsTheBarIntoSeriesPairsAndFreeTiles()
     {
         Sit();
-        Lay("K1 K1 - M2 M2 - T3 T3 - S4 S4 - K5 K5 M6 M6 - T7 T7");
+        while (!Lay("K1 K1 - M2 M2 - T3 T3 - S4 S4 - K5 K5 M6 M6 - T7 T7")) Sit();
         Assert.True(t.player.PlayerWinControl());
-        Lay("K1 M1 - M2 M2 - T3 T3 - S4 S4 - K5 K5 M6 M6 - T7 T7");
+        while (!Lay("K1 M1 - M2 M2 - T3 T3 - S4 S4 - K5 K5 M6 M6 - T7 T7")) Sit();
         Assert.False(t.player.PlayerWinControl());
-        Lay(Finished);
+        while (!Lay(Finished)) Sit();
         Assert.True(t.player.PlayerWinControl());
-        Lay("K1 K2 K4 - M1 M2 M3 - T1 T2 T3 T4 - - S5 S6 S7 S8");
+        while (!Lay("K1 K2 K4 - M1 M2 M3 - T1 T2 T3 T4 - - S5 S6 S7 S8")) Sit();
         Assert.False(t.player.PlayerWinControl());
     }
 }
