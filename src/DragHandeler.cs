@@ -96,8 +96,8 @@ public class DragHandeler : MonoBehaviour, IBeginDragHandler, IEventSystemHandle
 		
 		if (drawFromBarSlot || drawFromDiscarded || drawFromCenter)
 		{
-			// While auto-play is on, no drag state is set up, yet the flags stay set, so OnDrag
-			// and OnEndDrag still run.
+			// While auto-play is on, no drag state is set up and the flags are cleared, so OnDrag
+			// and OnEndDrag do nothing.
 			if(!game.player.playAuto) {
 				if(drawFromCenter){
 					AudioSource.PlayClipAtPoint(game.tile3Sound, transform.position);
@@ -124,6 +124,10 @@ public class DragHandeler : MonoBehaviour, IBeginDragHandler, IEventSystemHandle
 				// is dragged.
 				transform.SetParent( GameObject.FindGameObjectWithTag("Clicked").transform );
 			}
+			else
+			{
+				drawFromBarSlot = drawFromDiscarded = drawFromCenter = false;
+			}
 		}
 		
 	}
@@ -149,7 +153,7 @@ public class DragHandeler : MonoBehaviour, IBeginDragHandler, IEventSystemHandle
 			
 			// A drop onto the last tile already in the player's discard slot counts as a discard
 			// too. It is allowed only after drawing, when the hand has 15 tiles.
-			if (go.name == "Tile(Clone)" && go.transform.parent != null && go.transform.parent.gameObject == game.player.myDiscardSlot && game.gameState.GetTurn() == game.player.myIndex)
+			if (go != null && go.name == "Tile(Clone)" && go.transform.parent != null && go.transform.parent.gameObject == game.player.myDiscardSlot && game.gameState.GetTurn() == game.player.myIndex)
 			{
 
 				// burda 14 değil 15 yapmayınca eli atıyor 15 okudugunda birseyi anlıyor 14 de anlamı yok
@@ -165,13 +169,21 @@ public class DragHandeler : MonoBehaviour, IBeginDragHandler, IEventSystemHandle
 				{
 					transform.position = startPosition;
 					transform.SetParent (startParent);
+					if (drawFromCenter)
+					{
+						ChangeAlpha(0f);
+					}
+					if (drawFromDiscarded && previousPlayerDiscardedObject != null)
+					{
+						Destroy(previousPlayerDiscardedObject);
+					}
 					
 					//Taş Çekin Yazısını çıkar		
 					game.txtMessage.text = "Lütfen Bir Taş Çekin";
 				}
 
 			}
-			else if (go.tag == "DiscardSlot" && go == game.player.myDiscardSlot && game.player.myTiles.Count == 15)
+			else if (go != null && go.tag == "DiscardSlot" && go == game.player.myDiscardSlot && game.player.myTiles.Count == 15)
 			{				
 				startParent.GetComponent<GridLayoutGroup>().enabled = true;
 				PlayerTile playerTile = itemBeingDragged.GetComponent<PlayerTile>();
@@ -187,7 +199,7 @@ public class DragHandeler : MonoBehaviour, IBeginDragHandler, IEventSystemHandle
 				game.player.Play (playerTile);
 				itemBeingDragged.transform.SetParent (game.player.myDiscardSlot.transform);
 			}
-			else if (go.transform.parent.tag == "EndSlot" && !drawFromCenter && game.gameState.GetTurn() == game.player.myIndex)
+			else if (go != null && go.transform.parent.tag == "EndSlot" && !drawFromCenter && game.gameState.GetTurn() == game.player.myIndex)
 			{
 				if(this.game.player.PlayerWinControl())
 				{
@@ -209,6 +221,10 @@ public class DragHandeler : MonoBehaviour, IBeginDragHandler, IEventSystemHandle
 				{
 					transform.position = startPosition;
 					transform.SetParent (startParent);
+					if (drawFromDiscarded && previousPlayerDiscardedObject != null)
+					{
+						Destroy(previousPlayerDiscardedObject);
+					}
 					//Sıra Bekleyin Yazısı çıkartılacak
 
 					if(game.gameState.GetTurn() != game.player.myIndex)
@@ -226,7 +242,7 @@ public class DragHandeler : MonoBehaviour, IBeginDragHandler, IEventSystemHandle
 				}
 				
 			}
-			else if (go.tag == "BarSlot")
+			else if (go != null && go.tag == "BarSlot")
 			{
 				if (drawFromDiscarded && game.player.myTiles.Count == 14 && game.gameState.GetTurn() == game.player.myIndex)
 				{
@@ -261,7 +277,7 @@ public class DragHandeler : MonoBehaviour, IBeginDragHandler, IEventSystemHandle
 				
 				transform.position = startPosition;
 				transform.SetParent (startParent);
-				Debug.Log (go.name);
+				Debug.Log (go != null ? go.name : "null");
 
 				drawFromBarSlot = false;
 				drawFromDiscarded = false;

@@ -62,8 +62,8 @@ public class Game : MonoBehaviour
 	public SpriteLibrary spriteLibrary;
 	
 	void Start () {		
-		// A value of 0 keeps the screen from dimming during the game.
-		Screen.sleepTimeout = 0;
+		// NeverSleep keeps the screen from dimming during the game.
+		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
 		timer = playerTime;
 		

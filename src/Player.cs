@@ -326,15 +326,17 @@ public class Player : MonoBehaviour {
                 j = 0;
             }
 
+            int remainingFreeTiles = freeTilesOrderly.Count;
             foreach (Tile tile in freeTilesOrderly)
             {
                 // Moves to the second row when the remaining free tiles no longer fit in the first
                 // row. This is skipped when j is 0 or already 14 or more.
-                if ((14 - j) < freeTilesOrderly.Count && j < 14 && j != 0)
+                if ((14 - j) < remainingFreeTiles && j < 14 && j != 0)
                 {
                     j = 14;
                 }
                 TileCreateUI(ref j, tile);
+                remainingFreeTiles--;
             }
         }
         else

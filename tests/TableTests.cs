@@ -213,6 +213,8 @@ public class TableTests
         Assert.Equal("Lütfen Bir Taş Çekin", t.game.txtMessage.text);
         Assert.Equal(T("S4"), Bar(1));
         Assert.Equal(T("S1"), TileIn(t.player.myDiscardSlot));
+        Engine.Drag(t.endSlot.transform.GetChild(0).gameObject, t.player.myDiscardSlot);
+        Assert.Equal(0, t.endSlot.transform.GetChild(0).GetComponent<Image>().color.a);
         Do("draw 0");
         Do("discard 1");
         Assert.Equal(T("S4"), TileIn(t.player.myDiscardSlot));
@@ -246,7 +248,13 @@ public class TableTests
         Do("wait 10.2");
         Assert.Equal("Sıra Sizde, Taş atmanız bekleniyor", t.game.txtMessage.text);
         Assert.Equal("35", t.game.playerTimeText.text);
-        Do("wait 37.3");
+        Do("wait 35.3");
+        Assert.True(t.player.playAuto);
+        int from = FirstFull;
+        Tile tile = Bar(from);
+        Do($"move {from} {t.slots.FindIndex(from + 1, s => s.transform.childCount > 0)}");
+        Assert.Equal(tile, Bar(from));
+        Do("wait 2");
         Assert.Equal(14, Hand.Count);
         Assert.Equal(State.TopDiscardedTileOfPlayer(0), TileIn(t.player.myDiscardSlot));
         Do("wait 14");
@@ -368,9 +376,12 @@ public class TableTests
         Do($"draw {empty}");
         Assert.Null(Bar(empty));
         Assert.Equal(15, Hand.Count);
-        Engine.Drag(t.slots[full].transform.GetChild(0).gameObject, t.discardSlots[2]);
+        GameObject tile = t.slots[full].transform.GetChild(0).gameObject;
+        Engine.Drag(tile, t.discardSlots[2]);
+        Engine.Drag(tile, null);
         Engine.Frame(0);
         Assert.NotNull(Bar(full));
+        Assert.Equal(1, tile.transform.localScale.x);
         Assert.Null(TileIn(t.discardSlots[2]));
         Do($"discard {full}");
         Do("wait 14");
