@@ -129,6 +129,8 @@ public class RulesTests
         Hand hand = bot.Play(joker, Tiles("K5 K7 *S3"), true);
         Assert.Equal("K5 *S3 K7", Names(hand.GetSeries().Single()));
         Assert.Empty(hand.GetFreeTiles());
+        Assert.Equal("K5 K6 *S3 K8", Names(bot.Play(joker, Tiles("K5 K6 K8 *S3"), true).GetSeries().Single()));
+        Assert.Equal("*S3 K5 K6", Names(bot.Play(joker, Tiles("K5 K6 *S3"), true).GetSeries().Single()));
         Assert.Equal(3, bot.Play(joker, Tiles("K5 K7 *S3"), false).GetFreeTiles().Count);
     }
 

@@ -61,7 +61,7 @@ namespace Okey.Business
 			foreach (List<Tile> serie in series) {
 				sb.Append (serie.ListTileToString()).Append(", ");
 			}
-			if (pairs.Count > 1) {
+			if (pairs.Count > 0) {
 				sb.Append(string.Join(", ", pairs));
 			}
 			sb.Append (" Boştakiler-> ").Append(freeTiles.ListTileToString());

@@ -307,9 +307,13 @@ namespace Okey.Business
 							if ((lastAdded.GetValue() + 1 == tile.GetValue())
 								|| (lastAdded.GetValue() == 13 && tile.GetValue() == 1))
 							{
-								if (jokerFrequency > 0)
+								// Only a joker that no one-value gap further on in this color needs
+								// goes here, and it extends the run before its first tile.
+								int gapsAhead = filteredAndOrdered.Skip(i).Zip(filteredAndOrdered.Skip(i + 1), (before, after) =>
+									before.GetValue() + 2 == after.GetValue() || (before.GetValue() == 12 && after.GetValue() == 1)).Count(gap => gap);
+								if (jokerFrequency > gapsAhead)
 								{
-									temp.Add(joker);
+									temp.Insert(0, joker);
 									temp.Add(tile);
 									jokerFrequency--;
 									continue;
