@@ -309,9 +309,8 @@ namespace Okey.Business
 							{
 								// Only a joker that no one-value gap further on in this color needs
 								// goes here, and it extends the run before its first tile.
-								int gapsAhead = filteredAndOrdered.Skip(i).Zip(filteredAndOrdered.Skip(i + 1), (before, after) =>
-									before.GetValue() + 2 == after.GetValue() || (before.GetValue() == 12 && after.GetValue() == 1)).Count(gap => gap);
-								if (jokerFrequency > gapsAhead)
+								if (jokerFrequency > 0 && jokerFrequency > filteredAndOrdered.Skip(i).Zip(filteredAndOrdered.Skip(i + 1), (before, after) =>
+									before.GetValue() + 2 == after.GetValue() || (before.GetValue() == 12 && after.GetValue() == 1)).Count(gap => gap))
 								{
 									temp.Insert(0, joker);
 									temp.Add(tile);
