@@ -18,7 +18,7 @@ public class DragHandeler : MonoBehaviour, IBeginDragHandler, IEventSystemHandle
 	bool drawFromCenter = false;
 	bool drawFromBarSlot = false;
 
-	float smallSize = 1.2f;
+	float bigSizeScale = 1.2f;
 
 	float localx; //Dışarıdan gelen x değerine küçük formatı atayacak olan değişkeni oluşturalım.
 	float localy;
@@ -301,7 +301,7 @@ public class DragHandeler : MonoBehaviour, IBeginDragHandler, IEventSystemHandle
 	#endregion
 
 	/// <summary>
-	/// This stores the current scale before it grows by smallSize (1.2), so a scale of 1 becomes
+	/// This stores the current scale before it grows by bigSizeScale (1.2), so a scale of 1 becomes
 	/// 1.2 while dragging.
 	/// </summary>
 	void BigSize() //BigSize Metodu ile boyutları yukarda küçültmüş olduğumuz objeyi büyütmeye çalışacağız..
@@ -310,7 +310,7 @@ public class DragHandeler : MonoBehaviour, IBeginDragHandler, IEventSystemHandle
 		localy = transform.localScale.y;
 		localz = transform.localScale.z;
 
-		transform.localScale = new Vector3(transform.localScale.x*smallSize, transform.localScale.y*smallSize, transform.localScale.z*smallSize);
+		transform.localScale = new Vector3(transform.localScale.x*bigSizeScale, transform.localScale.y*bigSizeScale, transform.localScale.z*bigSizeScale);
 	}
 
 	void NormalSize()

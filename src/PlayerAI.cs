@@ -108,12 +108,12 @@ public class PlayerAI : MonoBehaviour {
 					Log.info("Play Choose: " + myTiles.ListTileToString());
 					// Each source is tried on a copy of the hand, so the real hand is untouched
 					// until a draw is made.
-					List<Tile> miliarTileList = new List<Tile>(myTiles);
-					miliarTileList.Add(centerTile);
-					Hand hand1 = logic.Play(joker, miliarTileList, false);
-					miliarTileList = new List<Tile>(myTiles);
-					miliarTileList.Add(discardedTile);
-					Hand hand2 = logic.Play(joker, miliarTileList, false);
+					List<Tile> trialTiles = new List<Tile>(myTiles);
+					trialTiles.Add(centerTile);
+					Hand hand1 = logic.Play(joker, trialTiles, false);
+					trialTiles = new List<Tile>(myTiles);
+					trialTiles.Add(discardedTile);
+					Hand hand2 = logic.Play(joker, trialTiles, false);
 					int result = comparator.Compare(hand1, hand2);
 					// The comparator returns > 0 when hand1 (with the centre tile) is worse, so
 					// the discard is taken. It returns < 0 when the centre hand is better.
@@ -191,12 +191,12 @@ public class PlayerAI : MonoBehaviour {
 					tileDiscarded = DiscardTile (gameState, hand);
 				} else {
 					Log.info ("Play Choose: " + myTiles.ListTileToString ());
-					List<Tile> miliarTileList = new List<Tile> (myTiles);
-					miliarTileList.Add (centerTile);
-					Hand hand1 = logic.Play (joker, miliarTileList, false);
-					miliarTileList = new List<Tile> (myTiles);
-					miliarTileList.Add (discardedTile);
-					Hand hand2 = logic.Play (joker, miliarTileList, false);
+					List<Tile> trialTiles = new List<Tile> (myTiles);
+					trialTiles.Add (centerTile);
+					Hand hand1 = logic.Play (joker, trialTiles, false);
+					trialTiles = new List<Tile> (myTiles);
+					trialTiles.Add (discardedTile);
+					Hand hand2 = logic.Play (joker, trialTiles, false);
 					int result = comparator.Compare (hand1, hand2);
 					if (result > 0) {
 						tileDrawed = gameState.DrawFromDiscardedTiles (index);

@@ -180,13 +180,13 @@ namespace Okey.Business
 		/// </summary>
 		private List<HashSet<Tile>> FindAllSets(Tile joker, List<Tile> tiles)
 		{
-			List<HashSet<Tile>> setsWithoutJoker = FindAllSets(3, joker, tiles);
+			List<HashSet<Tile>> sets = FindAllSets(3, joker, tiles);
 			int jokerFrequency = tiles.Frequency(joker);
-			List<HashSet<Tile>> comparableSetsWithJoker = new List<HashSet<Tile>>();
+			List<HashSet<Tile>> setsWithJoker = new List<HashSet<Tile>>();
 			if (jokerFrequency == 1)
 			{
-				setsWithoutJoker = FindAllSets(2, joker, tiles);
-				foreach (HashSet<Tile> set in setsWithoutJoker)
+				sets = FindAllSets(2, joker, tiles);
+				foreach (HashSet<Tile> set in sets)
 				{
 					if (set.Count() == 2)
 					{
@@ -196,14 +196,14 @@ namespace Okey.Business
 					{
 						HashSet<Tile> temp = new HashSet<Tile>(set);
 						temp.Add(joker);
-						comparableSetsWithJoker.Add(temp);
+						setsWithJoker.Add(temp);
 					}
 				}
 			}
 			else if (jokerFrequency == 2)
 			{
-				setsWithoutJoker = FindAllSets(2, joker, tiles);
-				foreach (HashSet<Tile> set in setsWithoutJoker)
+				sets = FindAllSets(2, joker, tiles);
+				foreach (HashSet<Tile> set in sets)
 				{
 					if (set.Count() == 2)
 					{
@@ -214,12 +214,12 @@ namespace Okey.Business
 					{
 						HashSet<Tile> temp = new HashSet<Tile>(set);
 						temp.Add(joker);
-						comparableSetsWithJoker.Add(temp);
+						setsWithJoker.Add(temp);
 					}
 				}
 			}
-			setsWithoutJoker.AddRange(comparableSetsWithJoker);
-			return setsWithoutJoker;
+			sets.AddRange(setsWithJoker);
+			return sets;
 		}
 
 		/// <summary>
@@ -261,7 +261,7 @@ namespace Okey.Business
 		/// </summary>
 		public List<List<Tile>> FindAllRuns(Tile joker, List<Tile> tiles)
 		{
-			List<List<Tile>> comparableRuns = new List<List<Tile>>();
+			List<List<Tile>> runs = new List<List<Tile>>();
 			int jokerFrequency = tiles.Frequency(joker);
 			foreach (Color color in Enum.GetValues(typeof(Color)))
 			{
@@ -365,7 +365,7 @@ namespace Okey.Business
 							// if it has at least 3 tiles.
 							if (temp.Count() >= 3)
 							{
-								comparableRuns.Add(CopyTileList(temp));
+								runs.Add(CopyTileList(temp));
 							}
 							temp.Clear();
 							temp.Add(tile);
@@ -374,7 +374,7 @@ namespace Okey.Business
 				}
 				if (temp.Count >= 3)
 				{
-					comparableRuns.Add(CopyTileList(temp));
+					runs.Add(CopyTileList(temp));
 				}
 				temp.Clear();
 			}
@@ -382,16 +382,16 @@ namespace Okey.Business
 			if (player)
 			{
 
-				SplitRuns(ref comparableRuns, tiles);
+				SplitRuns(ref runs, tiles);
 				List<List<Tile>> tempRuns = new List<List<Tile>>();
-				foreach (List<Tile> run in comparableRuns)
+				foreach (List<Tile> run in runs)
 				{
 					List<List<Tile>> explodedRun = ExplodeRun(run);
 					tempRuns.AddRange(explodedRun);
 				}
 				return tempRuns;
 			}
-			return comparableRuns;
+			return runs;
 		}
 
 		/// <summary>

@@ -48,10 +48,10 @@ namespace Okey.Business
 
 		public static Tile Joker(int value, Color color)
 		{
-			Tile falseJoker = new Tile(value, color);
-			falseJoker.falseJoker = false;
-			falseJoker.joker = true;
-			return falseJoker;
+			Tile joker = new Tile(value, color);
+			joker.falseJoker = false;
+			joker.joker = true;
+			return joker;
 		}
 
 		/// <summary>
