@@ -128,7 +128,7 @@ public class Game : MonoBehaviour
 
 	public GameObject GetTileGameObject(Tile tile, Transform instantiateTransform)
 	{		
-		GameObject newCard = (GameObject) Instantiate(tilePrefab, instantiateTransform.position, Quaternion.identity);
+		GameObject newCard = Instantiate(tilePrefab, instantiateTransform.position, Quaternion.identity);
 	
 		
 		PlayerTile playerTile = newCard.GetComponent<PlayerTile>();
@@ -158,7 +158,7 @@ public class Game : MonoBehaviour
 
 	public GameObject GetTileClosedGameObject(Transform instantiateTransform)
 	{		
-		GameObject newCard = (GameObject) Instantiate(tilePrefabClosed, instantiateTransform.position, Quaternion.identity);
+		GameObject newCard = Instantiate(tilePrefabClosed, instantiateTransform.position, Quaternion.identity);
 				
 		//parent
 		newCard.transform.SetParent(instantiateTransform);
@@ -208,7 +208,7 @@ public class Game : MonoBehaviour
 		int winLoseCashForScreen = roomMoneyValuesForJoin[PlayerProfile.PlayerRoom];
 		// This is integer division, so the multiplier is rounded down. For example, an earn of 250
 		// with a join cost of 100 gives a multiplier of 2.
-		int winLoseRate = (int)winLoseCash / roomMoneyValuesForJoin[PlayerProfile.PlayerRoom];
+		int winLoseRate = winLoseCash / roomMoneyValuesForJoin[PlayerProfile.PlayerRoom];
 
 
 		GameWinLoseScreen loseManager = loseScreen.GetComponent<GameWinLoseScreen>();

@@ -229,19 +229,7 @@ public class Player : MonoBehaviour {
                     .Where(p => p.Count == tiles.Count).ToList();
                 if (series.Count() > 0)
                 {
-                    List<Tile> s = series.FirstOrDefault();
-                    bool contain = true;
-                    if (contain)
-                    {
-                        myHand.AddSerie(tiles);
-                    } else
-                    {
-                        foreach (Tile item in tiles)
-                        {
-                            myHand.GetFreeTiles().Add(item);
-                        }
-                    }
-
+                    myHand.AddSerie(tiles);
                 } else
                 {
                     foreach (Tile item in tiles)
@@ -421,7 +409,7 @@ public class Player : MonoBehaviour {
 
     public void DrawFromDiscarded()
     {
-        Tile selectedTile = game.gameState.DrawFromDiscardedTiles(myIndex);
+        game.gameState.DrawFromDiscardedTiles(myIndex);
         myTiles = game.gameState.GetPlayerTiles()[myIndex];
         FillNames();
     }

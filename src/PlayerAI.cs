@@ -154,7 +154,7 @@ public class PlayerAI : MonoBehaviour {
 			} else {
 				throw new Exception("Tüm oyuncuların 14 yada 15 taşı olmalıdır. Player " + index + " - " + myTiles.Count() + " taşı var");
 			}
-		}catch(GameFinishedException gfe){
+		}catch(GameFinishedException){
 			throw;
 		}
 		
@@ -217,7 +217,7 @@ public class PlayerAI : MonoBehaviour {
 			} else {
 				throw new Exception ("Tüm oyuncuların 14 yada 15 taşı olmalıdır. Player " + index + " - " + myTiles.Count () + " taşı var");
 			}
-		} catch (GameFinishedException gfe) {
+		} catch (GameFinishedException) {
 			throw;
 		}
 	}
@@ -321,7 +321,7 @@ public class PlayerAI : MonoBehaviour {
 			}
 			
 			return tileDiscarded;
-		}catch(GameFinishedException gfe){
+		}catch(GameFinishedException){
 			throw;
 		}
 	}

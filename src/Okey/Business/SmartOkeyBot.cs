@@ -45,13 +45,12 @@ namespace Okey.Business
 			}
 			// The joker goes to the comparator, and the first element after sorting is returned,
 			// so HandComparator alone decides the winner.
-			List<Hand> comparableHands = new List<Hand>(hands);
 			HandComparator comparator = new HandComparator(joker);
-			comparableHands.Sort(comparator);
+			hands.Sort(comparator);
 
-			if (comparableHands.Count > 0)
+			if (hands.Count > 0)
 			{
-				return comparableHands[0];
+				return hands[0];
 			}
 
 			return null;
