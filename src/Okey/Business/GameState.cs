@@ -50,9 +50,9 @@ namespace Okey.Business
 				j++;
 			}
 			j = 0;
-			foreach(var list in shuffledTile) {
-				if(list.ToString().Contains("*")) {
-					Log.info(j + ". taş " + list.ToString());
+			foreach(var tile in shuffledTile) {
+				if(tile.ToString().Contains("*")) {
+					Log.info(j + ". taş " + tile.ToString());
 				}
 				j++;
 			}
